@@ -1,0 +1,48 @@
+using System;
+using MimeTor.Models;
+using MimeTor.Data;
+using System.Linq.Expressions;
+
+using System.Threading.Tasks;
+
+namespace MimeTor.Services
+{
+    /// <summary>
+    /// Stores local reminder messages in the shared database, keyed by ID and looked up by service.
+    /// </summary>
+    public class LocalNotificationPersistenceService : ILocalNotificationPersistenceService
+    {
+        private IDatabaseService _databaseService;
+        private BtContentDatabase _db;
+
+        public LocalNotificationPersistenceService(IDatabaseService databaseService)
+        {
+            _databaseService = databaseService;
+            // Started from the constructor and not awaited, so _db stays null until the instance
+            // arrives; a call made before that throws.
+            InitDbConnection();
+        }
+
+        private async void InitDbConnection()
+        {
+            _db = await _databaseService.GetInstance();
+        }
+
+        public async Task DeleteLocalNotification(int Id)
+        {
+            await _db.DeleteItemAsync<LocalNotificationMessage>(n => n.ID == Id);
+        }
+
+        public async Task<int> SaveLocalNotification(LocalNotificationMessage message)
+        {
+            // Matches on ID, so a message whose ID already exists is saved over that row.
+            return await _db.SaveItemAsync(message, n => n.ID == message.ID);
+        }
+
+        public async Task<LocalNotificationMessage> GetByServiceId(int serviceId)
+        {
+            // Returns one match for the service.
+            return await _db.GetItemAsync<LocalNotificationMessage>(n => n.ServiceId == serviceId);
+        }
+    }
+}

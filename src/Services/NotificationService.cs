@@ -1,0 +1,130 @@
+using System;
+using MimeTor.Models;
+using MimeTor.Data;
+using System.Linq.Expressions;
+using System.Net.Http;
+using MimeTor.Api;
+using System.Linq;
+using System.Collections.ObjectModel;
+using System.Collections.Generic;
+
+using System.Threading.Tasks;
+
+namespace MimeTor.Services
+{
+    /// <summary>
+    /// Keeps local copies of posted notices in step with the web manifest and drops notices no
+    /// longer listed.
+    /// </summary>
+    public class NotificationService : INotificationService
+    {
+        private IBlobService _blobService;
+        private IDatabaseService _databaseService;
+
+        private BtContentDatabase _db;
+
+        public NotificationService(IBlobService blobService, IDatabaseService databaseService)
+        {
+            _blobService = blobService;
+            _databaseService = databaseService;
+            // Not awaited; _db is null until the shared instance has been obtained.
+            InitDbConnection();
+        }
+
+        private async void InitDbConnection()
+        {
+            _db = await _databaseService.GetInstance();
+        }
+
+        public async Task GetLatesNotificationsFromWebAsync()
+        {
+            NotificationManifest manifest = await _blobService.GetBlobData<NotificationManifest>(ApiConstants.BlobStorageUrl, ApiConstants.NotificationManifestUrl, ApiConstants.BlogStorageSas);
+            // A manifest with no postings returns before anything is deleted, so local notices
+            // stay as they are.
+            if (manifest.Postings == null)
+                return;
+
+            // Begins as every stored notice; each one still in the manifest is taken out, and what
+            // is left at the end gets deleted.
+            var OldList = await _db.GetItemsAsync<NotifItem>();
+
+            // look for new/updated notices
+            foreach (NotifItem item in manifest.Postings)
+            {
+                NotifItem existingItem = await _db.GetItemAsync<NotifItem>(x => x.PageId == item.PageId);
+                // An unchanged hash means the stored notice is current, so the download is
+                // skipped.
+                if (existingItem != null && item.FileHash == existingItem.FileHash)
+                {
+                    // we already have the latest notif - do nothing
+                    NotifItem fitem = OldList.FirstOrDefault(x => x.PageId == item.PageId);
+                    OldList.Remove(fitem);
+                    continue;
+                }
+                else if (existingItem != null && item.FileHash != existingItem.FileHash)
+                {
+                    NotifItem fitem = OldList.FirstOrDefault(x => x.PageId == item.PageId);
+                    OldList.Remove(fitem);
+                }
+
+                try
+                {
+                    // The page ID is put into the manifest's URL template and the {SAS}
+                    // placeholder is emptied, because the SAS is passed on its own.
+                    var result = await ApiUtil.GetBlobFile<Notification>(
+                        manifest.BaseUrl.Replace("{PAGEID}", item.PageId.ToString()).Replace("{SAS}", ""),
+                        ApiConstants.BlogStorageSas
+                    );
+
+                    Notification n = (Notification)result;
+                    await _db.SaveItemAsync(n, x => x.PageId == n.PageId);
+
+                }
+                catch (Exception ex)
+                {
+                    // failed file
+                }
+                // The manifest entry is saved even when the download failed, so its hash is
+                // recorded either way.
+                if (existingItem== null)
+                    await _db.SaveItemAsync(item, x => x.PageId == item.PageId);
+                else
+                    await _db.UpdateItemAsync(item);
+            }
+            // remove any old notices
+            
+            foreach(NotifItem itemOld in OldList)
+            {
+                // The index entry and the notice body are deleted together so no orphaned notice
+                // remains.
+                await _db.DeleteItemAsync<NotifItem>(x => x.PageId == itemOld.PageId);
+                await _db.DeleteItemAsync<Notification>(s => s.PageId == itemOld.PageId);
+            }
+        }
+
+
+        public async Task<ObservableCollection<Notification>> GetLatestNotificationsAsync(int recordCount)
+        {
+            var allnotices = await _db.GetItemsAsync<Notification>();
+            // Newest first, keeps only published notices, then takes at most recordCount.
+            var notices = allnotices.OrderByDescending(s => s.PublishDate).Where(n => n.IsNotificationPublished).Take(recordCount);
+            
+            var NoticeList = new ObservableCollection<Notification>(notices);         
+            return NoticeList;
+        }
+
+        public async Task<ObservableCollection<Notification>> GetNotificationsAsync()
+        {
+            var notices = await _db.GetItemsAsync<Notification>();
+            return new ObservableCollection<Notification>(notices);
+        }
+
+        /// <summary>
+        /// async void: the caller cannot await the update or see its errors.
+        /// </summary>
+        public async void updateNotification(Notification n)
+        {
+            await _db.UpdateItemAsync(n);
+        }
+    }
+}
