@@ -1,13 +1,8 @@
-using MimeTor.Interface;
 using MimeTor.Manager;
-using MimeTor.Model;
-using MimeTor.Pages;
-using MimeTor.Repository;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using GALRERA.Data.Interface;
 using GALRERA.Util;
-using Xamarin.CommunityToolkit.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -32,15 +27,6 @@ namespace MimeTor
         public static IDataBaseConnection DBInitialized;
         public static bool returnFromFeaturedEvent;
         public static PopupManager popupManagerInstance;
-
-        /// <summary>
-        /// Builds the XAML resources before the main page is created and assigned.
-        /// </summary>
-        public App()
-        {
-            InitializeComponent();
-            MainPage = new MainPage();
-        }
 
         /// <summary>
         /// Reports online only when the user's "IsOnline" preference is on and the device currently

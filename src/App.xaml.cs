@@ -20,8 +20,10 @@ namespace MimeTor
 
         public App()
         {
+            // Builds the XAML resources before the main page is created and assigned.
             InitializeComponent();
-            
+            MainPage = new MainPage();
+
             RegisterPushNotifiations();
             DetectSystemThemeChange();
             SetupLogging();
@@ -30,6 +32,9 @@ namespace MimeTor
 
         private async Task InitNavigation()
         {
+            // The database is opened before any page model asks for its services, so the
+            // services that open their connection from their constructors find it ready.
+            await PageModelLocator.Resolve<IDatabaseService>().GetInstance();
             var navigationService = PageModelLocator.Resolve<INavigationService>();
             
                 // The flag is read only when the key exists; it must be stored as a bool or the

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using MimeTor.Modles;
+using MimeTor.Models;
 using MimeTor.Services;
 using MimeTor.ViewModels;
 using MimeTor.Util;

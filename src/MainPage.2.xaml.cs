@@ -1,7 +1,4 @@
-using MimeTor.Helpers;
-using MimeTor.Pages;
 using MimeTor.Services;
-using MimeTor.Utilities;
 using MimeTor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

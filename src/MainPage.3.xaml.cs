@@ -1,4 +1,3 @@
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 using MimeTor.Models;
@@ -9,11 +8,6 @@ namespace MimeTor
 {
     public partial class MainPage : ContentPage
     {
-        public MainPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each call of the factory builds a fresh view tree, so no control is shared between
         /// cards.

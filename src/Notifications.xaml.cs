@@ -6,6 +6,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit;
 using MimeTor.Data;
 using MimeTor.Models;
+using MimeTor.PageModels.Base;
+using MimeTor.Services;
 using System.Threading.Tasks;
 
 namespace MimeTor
@@ -64,9 +66,8 @@ namespace MimeTor
         private async Task<List<Notification>> RefreshNotificationCollection()
         {
             var db = await BtContentDatabase.Instance;
-            var manifestProcessor = new ManifestProcessor();
             // The database is read only after this fetch completes.
-            await manifestProcessor.GetMainNotificationManifest();
+            await PageModelLocator.Resolve<INotificationService>().GetLatesNotificationsFromWebAsync();
 
             var updatedNotifs = await db.GetItemsAsync<Notification>();
 

@@ -1,6 +1,5 @@
 using MimeTor.Api;
 using MimeTor.Data;
-using MimeTor.Extensions;
 using MimeTor.Models;
 using MimeTor.Themes;
 using MimeTor.Util;

@@ -36,7 +36,19 @@ namespace MimeTor.Services
             _db = await _databaseService.GetInstance();
         }
 
-        public async Task GetLatesNotificationsFromWebAsync()
+        private Task _refresh;
+
+        /// <summary>
+        /// A caller that asks while a refresh runs shares it, so two never store the same notice.
+        /// </summary>
+        public Task GetLatesNotificationsFromWebAsync()
+        {
+            if (_refresh == null || _refresh.IsCompleted)
+                _refresh = RefreshNotificationsFromWebAsync();
+            return _refresh;
+        }
+
+        private async Task RefreshNotificationsFromWebAsync()
         {
             NotificationManifest manifest = await _blobService.GetBlobData<NotificationManifest>(ApiConstants.BlobStorageUrl, ApiConstants.NotificationManifestUrl, ApiConstants.BlogStorageSas);
             // A manifest with no postings returns before anything is deleted, so local notices

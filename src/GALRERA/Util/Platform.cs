@@ -1,0 +1,10 @@
+namespace GALRERA.Util
+{
+    public static class Platform
+    {
+        public static void OpenUri(string url)
+        {
+            DeviceSystem.Main.OpenBrowser(url);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MimeTor.Manager
+{
+    /// <summary>
+    /// The app's one popup manager, held by App.popupManagerInstance.
+    /// </summary>
+    public class PopupManager
+    {
+    }
+}

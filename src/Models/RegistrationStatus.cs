@@ -1,0 +1,7 @@
+namespace MimeTor.Models
+{
+    public enum RegistrationStatus
+    {
+        Registered
+    }
+}

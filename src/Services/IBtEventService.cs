@@ -1,0 +1,10 @@
+using MimeTor.Models;
+using System.Threading.Tasks;
+
+namespace MimeTor.Services
+{
+    public interface IBtEventService
+    {
+        Task<BtEvent> GetBtEvent(int eventId);
+    }
+}

@@ -1,0 +1,10 @@
+using MimeTor.Data;
+using System.Threading.Tasks;
+
+namespace MimeTor.Services
+{
+    public interface IDatabaseService
+    {
+        Task<BtContentDatabase> GetInstance();
+    }
+}

@@ -1,0 +1,10 @@
+namespace MimeTor.Util
+{
+    /// <summary>
+    /// The platform's launcher of other apps, got from DependencyService.
+    /// </summary>
+    public interface IAppHandler
+    {
+        void LaunchApp(string url);
+    }
+}

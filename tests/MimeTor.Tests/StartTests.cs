@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using MimeTor.Models;
+using Xunit;
+
+namespace MimeTor.Tests
+{
+    public class StartTests : AppTest
+    {
+        [Fact]
+        public void FirstRunImportsTheBundledServicesAndLaterRunsOpenTheMainPage()
+        {
+            var progress = Start(toMainPage: false);
+            Assert.StartsWith("== ProgressView", progress);
+            Assert.Contains("Preparation Completed!", progress);
+
+            var main = Phone.Do("tap continue");
+            Assert.StartsWith("== MainPage", main);
+            Assert.Contains("Seed Time And Harvest", main);
+            Assert.Contains("The Gate Of The Vineyard", main);
+
+            Assert.StartsWith("== MainPage", Start(toMainPage: false));
+        }
+    }
+
+    public class ModelRuleTests
+    {
+        [Fact]
+        public void NoticeContentsSplitAroundTheLinkOnlyWhenThereIsOne()
+        {
+            var linked = new Notification { Contents = "Read {0} today", ContentLink = "https://church.example", ContentLinkLabel = "" };
+            Assert.Equal("Read ", linked.DisplayComponent(0));
+            Assert.Equal("", linked.DisplayComponent(2));
+            Assert.Equal("https://church.example", linked.DisplayLinkLabel);
+
+            var plain = new Notification { Contents = "No link {0} here", ContentLink = "" };
+            Assert.Equal("No link {0} here", plain.DisplayComponent(0));
+            Assert.Equal("", plain.DisplayComponent(1));
+        }
+
+        [Fact]
+        public void SermonLengthShowsHoursAndMinutesOfTapeServicesOnly()
+        {
+            Assert.Equal("1hr 30min", new Service { ServiceTypeId = 0, TapeMilliseconds = 5400000 }.DisplaySermonLength);
+            Assert.Equal("", new Service { ServiceTypeId = 1, TapeMilliseconds = 5400000 }.DisplaySermonLength);
+        }
+    }
+}
