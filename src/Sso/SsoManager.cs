@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using IdentityModel.OidcClient;
 using MimeTor.Data;
 using MimeTor.Models;
-using Xamarin.Forms;
 
 namespace MimeTor.Sso
 {
@@ -117,7 +116,8 @@ namespace MimeTor.Sso
         static async Task RefreshAsync(SsoCredentialManager account)
         {
             var db = await BtContentDatabase.Instance;
-            var stored = await db.GetItemAsync<Preferences>(p => p.Id == TokenRow(account));
+            var row = TokenRow(account);
+            var stored = await db.GetItemAsync<Preferences>(p => p.Id == row);
             if (stored == null || string.IsNullOrEmpty(stored.RefreshToken))
                 return;
 

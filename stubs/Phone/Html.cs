@@ -20,12 +20,12 @@ namespace MimeTor.Phone
         {
             var page = new Page();
             html = Regex.Replace(html, @"<(script|style|head)\b.*?</\1\s*>|<!--.*?-->", "", Options);
-            html = Regex.Replace(html, @"<a\b[^>]*?href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a\s*>", m =>
+            html = Regex.Replace(html, @"<a\b[^>]*?href\s*=\s*([""'])(.*?)\1[^>]*>(.*?)</a\s*>", m =>
             {
-                var text = Text(m.Groups[2].Value);
-                var href = WebUtility.HtmlDecode(m.Groups[1].Value);
+                var text = Text(m.Groups[3].Value);
+                var href = WebUtility.HtmlDecode(m.Groups[2].Value);
                 page.Links.Add((text.Length > 0 ? text : href, href));
-                return m.Groups[2].Value;
+                return m.Groups[3].Value;
             }, Options);
             html = Regex.Replace(html, @"<(br|/p|/div|/h\d|/li|/tr|/center|/section|/audio|hr)\b[^>]*>", "\n", Options);
             page.Lines = html.Split('\n').Select(Text).Where(l => l.Length > 0).ToList();
