@@ -26,10 +26,12 @@ namespace MimeTor.Sso
         static string Setting(string name, string production) => Environment.GetEnvironmentVariable(name) ?? production;
 
         /// <summary>
-        /// Signs both accounts in again with their stored refresh tokens.
+        /// At the app's start: both accounts are signed in again with their stored refresh tokens.
         /// </summary>
         public static void Init()
         {
+            vgr.SignOut();
+            galrera.SignOut();
             UpdateVgrLoginStatus(true);
             UpdateGalreraLoginStatus(true);
         }

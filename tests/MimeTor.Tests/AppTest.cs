@@ -87,5 +87,7 @@ namespace MimeTor.Tests
         }
 
         protected static string[] Lines(string screen) => screen.Split(Environment.NewLine);
+
+        protected static T Resolve<T>() where T : class => MimeTor.PageModels.Base.PageModelLocator.Resolve<T>();
     }
 }

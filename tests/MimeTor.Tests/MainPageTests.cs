@@ -1,0 +1,65 @@
+using System.Linq;
+using Xunit;
+
+namespace MimeTor.Tests
+{
+    public class MainPageTests : AppTest
+    {
+        [Fact]
+        public void ListsUpcomingServicesWithTheCountdownAndPreviousServicesBelow()
+        {
+            var lines = Lines(Start()).ToList();
+            var previous = lines.IndexOf("Previous Services");
+            Assert.InRange(lines.IndexOf("Silent Prayer"), 0, previous);
+            Assert.InRange(lines.IndexOf("Seed Time And Harvest"), 0, previous);
+            Assert.True(lines.IndexOf("The Gate Of The Vineyard") > previous);
+            Assert.DoesNotContain("Seed Time And Harvest", lines.Skip(previous));
+            Assert.Contains("Countdown to", lines);
+            Assert.Contains("Click Here To Register", lines);
+        }
+
+        [Fact]
+        public void PullToRefreshAddsAndUpdatesServicesFromTheContentStorage()
+        {
+            Assert.DoesNotContain("The Well Beside The Road", Start());
+
+            var refreshed = Phone.Do("pull");
+            Assert.Contains("The Well Beside The Road", refreshed);
+            Assert.Contains("A Lantern In The Orchard (Revised)", refreshed);
+        }
+
+        [Fact]
+        public void TappedServicesAndFooterLinksOpenTheirPages()
+        {
+            Start();
+            Assert.StartsWith("== ServiceLetter", Phone.Do("tap The Gate Of The Vineyard"));
+            Phone.Do("back");
+            Assert.StartsWith("== EventAnnouncement", Phone.Do("tap Silent Prayer"));
+            Phone.Do("back");
+            Assert.StartsWith("== SearchPage", Phone.Do("tap View All Services"));
+            Phone.Do("back");
+            Assert.StartsWith("== Profile", Phone.Do("tap [ic_user]"));
+            Phone.Do("back");
+
+            Assert.Contains("action sheet: Contact Us", Phone.Do("tap contact us"));
+            Phone.Do("answer Visit Our Website");
+            Assert.Contains("open https://church.example", Printed.ToString());
+        }
+    }
+
+    public class NoticesTests : AppTest
+    {
+        [Fact]
+        public void ShowsThePublishedNoticesNewestFirstAndOpensTheirLinks()
+        {
+            Start();
+            var lines = Lines(Phone.Do("tap notifications")).ToList();
+            Assert.Equal("== Notifications", lines[0]);
+            Assert.True(lines.IndexOf("Choir Practice Moves") < lines.IndexOf("Parking Lot Repairs"));
+            Assert.DoesNotContain("Camp Meeting Dates", lines);
+
+            Phone.Do("tap link the choir page");
+            Assert.Contains("open https://church.example/choir", Printed.ToString());
+        }
+    }
+}
