@@ -106,6 +106,7 @@ namespace MimeTor.Phone
             while (true)
             {
                 Action next = null;
+                var posted = false;
                 lock (gate)
                 {
                     while (next == null)
@@ -113,6 +114,7 @@ namespace MimeTor.Phone
                         if (actions.Count > 0)
                         {
                             next = actions.Dequeue();
+                            posted = true;
                             lastAction = clock.Elapsed;
                             break;
                         }
@@ -142,6 +144,9 @@ namespace MimeTor.Phone
                     // A phone would close the app; the stand-in prints the fault and goes on.
                     Console.WriteLine("unhandled: " + e.GetBaseException().Message);
                 }
+                if (posted)
+                    lock (gate)
+                        lastAction = clock.Elapsed;
             }
         }
     }

@@ -48,6 +48,8 @@ namespace MimeTor.Phone
         {
             mainThread.Invoke(() =>
             {
+                dialogs.Clear();
+                visible = null;
                 app = createApp();
                 app.PropertyChanged += (sender, e) =>
                 {
@@ -90,6 +92,21 @@ namespace MimeTor.Phone
                 text.AppendLine(Describe(dialogs[0]));
             return text.ToString();
         });
+
+        /// <summary>
+        /// Waits until the screen shows the text, for a step that takes longer than the app's
+        /// quiet moments (a sign-in, the first import), and gives the screen.
+        /// </summary>
+        public string WaitFor(string text)
+        {
+            var screen = Screen();
+            for (var waited = TimeSpan.Zero; !screen.Contains(text) && waited < Limit; waited += Quiet)
+            {
+                mainThread.Wait(Quiet);
+                screen = Screen();
+            }
+            return screen;
+        }
 
         string Settled()
         {
@@ -199,7 +216,9 @@ namespace MimeTor.Phone
 
         string Tap(string text)
         {
-            var item = Items(visible).FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+            var items = Items(visible).ToList();
+            var item = items.FirstOrDefault(i => i.Text.Equals(text, StringComparison.OrdinalIgnoreCase))
+                ?? items.FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
             if (item == null)
                 return "nothing shows " + text;
             if (item.Link != null)

@@ -83,7 +83,15 @@ namespace MimeTor.Tests
         protected string Start(bool toMainPage = true)
         {
             var screen = Phone.Launch(() => new App());
-            return toMainPage && screen.StartsWith("== ProgressView") ? Phone.Do("tap continue") : screen;
+            if (!toMainPage)
+                return screen;
+            if (screen.StartsWith("== ProgressView"))
+            {
+                Phone.WaitFor("Preparation Completed!");
+                Phone.Do("tap continue");
+            }
+            // A bundled service that is always among the previous ones.
+            return Phone.WaitFor("The Gate Of The Vineyard");
         }
 
         protected static string[] Lines(string screen) => screen.Split(Environment.NewLine);
