@@ -15,7 +15,7 @@ public partial class EventAnnouncement : ContentPage
     public EventAnnouncement()
 	{
 		InitializeComponent();
-        _appHandler = DependencyService.Get<IAppHandler>();
+		_appHandler = DependencyService.Get<IAppHandler>();
 	}
  
     /// <summary>

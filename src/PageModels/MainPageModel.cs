@@ -199,12 +199,11 @@ namespace MimeTor.PageModels
         }
 
         /// <summary>
-        /// Downloads the latest services, then lists them again; a failed download keeps the
-        /// stored ones.
+        /// Run by the pull that set IsRefreshing: downloads the latest services, then lists them
+        /// again; a failed download keeps the stored ones.
         /// </summary>
         private async void Refresh(object sender)
         {
-            IsRefreshing = true;
             try
             {
                 await _churchServiceProvider.GetLatestServicesFromWebAsync();

@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using MimeTor.PageModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace MimeTor.Tests
@@ -26,6 +29,17 @@ namespace MimeTor.Tests
             var refreshed = Phone.Do("pull");
             Assert.Contains("The Well Beside The Road", refreshed);
             Assert.Contains("A Lantern In The Orchard (Revised)", refreshed);
+        }
+
+        [Fact]
+        public void AFailedRefreshKeepsTheStoredServicesAndEndsTheRefreshing()
+        {
+            Start();
+            Environment.SetEnvironmentVariable("MIMETOR_STORAGE_URL", "http://127.0.0.1:9");
+            var screen = Phone.Do("pull");
+            Assert.Contains("The Gate Of The Vineyard", screen);
+            var page = ((NavigationPage)Phone.App.MainPage).CurrentPage;
+            Assert.False(((MainPageModel)page.BindingContext).IsRefreshing);
         }
 
         [Fact]
