@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using MimeTor.PageModels;
+using MimeTor.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -29,6 +31,17 @@ namespace MimeTor.Tests
             var refreshed = Phone.Do("pull");
             Assert.Contains("The Well Beside The Road", refreshed);
             Assert.Contains("A Lantern In The Orchard (Revised)", refreshed);
+        }
+
+        [Fact]
+        public async Task ResumingTheAppReloadsBothLists()
+        {
+            Start();
+            await Resolve<IChurchServiceProvider>().GetLatestServicesFromWebAsync();
+            Assert.DoesNotContain("The Well Beside The Road", Phone.Screen());
+
+            Phone.App.SendResume();
+            Assert.Contains("The Well Beside The Road", Phone.WaitFor("The Well Beside The Road"));
         }
 
         [Fact]
