@@ -167,7 +167,7 @@ namespace MediaManager
                     return TimeSpan.FromSeconds((double)Math.Min(size, wav.Length - offset - 8) / byteRate);
                 offset += 8 + size + (size % 2);
             }
-            throw new InvalidOperationException("Not a WAVE file: " + "audio");
+            throw new InvalidOperationException("Not a WAVE file");
         }
     }
 }
