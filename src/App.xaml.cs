@@ -86,9 +86,7 @@ namespace MimeTor
                     Current.Resources = new DarkTheme();
                     break;
                 case OSAppTheme.Light:
-                    // Light and unspecified themes also load DarkTheme, so the app always ends up
-                    // dark regardless of the system setting.
-                    Current.Resources = new DarkTheme();
+                    Current.Resources = new LightTheme();
                     break;
                 case OSAppTheme.Unspecified:
                     Current.Resources = new DarkTheme();

@@ -72,12 +72,11 @@ namespace MimeTor.Models
             }
         }
 
-        public string DisplayContentsEnd { get => DisplayComponent(2);  }
+        public string DisplayContentsEnd { get => DisplayComponent(1);  }
 
         /// <summary>
         /// Splits Contents on the literal "{0}" tag only when a link exists. For "Read {0} today",
-        /// index 0 is "Read " and index 2 is out of range, so it returns empty. Index 1 holds only
-        /// text lying after a second tag.
+        /// index 0 is "Read " and index 1 is " today".
         /// </summary>
         public string DisplayComponent(int n)
         {

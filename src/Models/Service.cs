@@ -472,7 +472,8 @@ namespace MimeTor.Models
             {
                 if (Device.RuntimePlatform == "Android")
                 {
-                    return "javascript:showAudioPlayer()";
+                    // Opens the native audio page for this service, e.g. listen::{"ServiceId":"42"}.
+                    return "listen::{\"ServiceId\":\"" + ServiceId.ToString() + "\"}";
                 }
                 else
                 {
@@ -741,6 +742,7 @@ namespace MimeTor.Models
 
     public class TabernacleAudio
     {
+        [PrimaryKey]
         public int TabernacleAudioId { get; set; }
         public int ServiceId { get ; set ; }
         public int ServicePart { get; set; }

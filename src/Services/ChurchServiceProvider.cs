@@ -91,7 +91,7 @@ namespace MimeTor.Services
                             foreach (var t in s.AudioFiles)
                             {
                                 await _db.SaveItemAsync<TabernacleAudio>(t, x => x.TabernacleAudioId == t.TabernacleAudioId);
-                                existingAudios.Remove(t);
+                                existingAudios.RemoveAll(a => a.TabernacleAudioId == t.TabernacleAudioId);
                             }
                         }
                         foreach (var t in existingAudios)
@@ -256,7 +256,7 @@ namespace MimeTor.Services
             var htmlTags = new string[] { "div", "p", "li", "center" };
 
             var joinedTags = string.Join("|", htmlTags);
-            string pattern = $@"<\s*(?:{joinedTags})[^>]*>(.*)<\s*\/\s*(?:{joinedTags})\s*>";
+            string pattern = $@"<\s*(?:{joinedTags})[^>]*>(.*?)<\s*\/\s*(?:{joinedTags})\s*>";
 
             return Regex.Matches(HtmlContent, pattern).Cast<Match>().Select(m => m.Value).ToList();
         }

@@ -35,8 +35,10 @@ namespace MimeTor.Services
 
         public async Task<int> SaveLocalNotification(LocalNotificationMessage message)
         {
-            // Matches on ID, so a message whose ID already exists is saved over that row.
-            return await _db.SaveItemAsync(message, n => n.ID == message.ID);
+            // Matches on ID, so a message whose ID already exists is saved over that row; an
+            // insert sets the new ID on the message, which is returned.
+            await _db.SaveItemAsync(message, n => n.ID == message.ID);
+            return message.ID;
         }
 
         public async Task<LocalNotificationMessage> GetByServiceId(int serviceId)

@@ -113,6 +113,20 @@ namespace MimeTor.Tests
         }
 
         [Fact]
+        public async Task EachReminderIsStoredAndRemovedUnderItsOwnId()
+        {
+            Register(1, slot: 1);
+            for (var i = 0; i < 2; i++)
+            {
+                Phone.Do("tap remind me");
+                Phone.Do("answer 1 hour before");
+                Phone.Do("tap reminder set");
+                Phone.Do("answer Remove Reminder");
+                Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
+            }
+        }
+
+        [Fact]
         public void CancellingTheReservationFreesTheSeatsAndGoesHome()
         {
             Register(3);

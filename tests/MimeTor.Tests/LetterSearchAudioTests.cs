@@ -43,7 +43,7 @@ namespace MimeTor.Tests
             Start();
             Phone.Do("pull");
             Phone.Do("tap The Well Beside The Road");
-            var player = Phone.Do("go listen::{\"ServiceId\":108}");
+            var player = Phone.Do("tap link Listen");
             Assert.StartsWith("== ServiceAudioView", player);
             Assert.Contains("0:00:03", player);
             Assert.Contains("[ic_pause_solid]", player);
@@ -82,6 +82,17 @@ namespace MimeTor.Tests
             var list = Phone.Do("type ");
             Assert.Contains("Seed Time And Harvest", list);
             Assert.StartsWith("== ServiceLetter", Phone.Do("tap Seed Time And Harvest"));
+        }
+
+        [Fact]
+        public void AOneLineLetterGivesItsFirstParagraphWithAHitAndCountsTheOthers()
+        {
+            Start();
+            Phone.Do("pull");
+            Phone.Do("tap View All Services");
+            var found = Lines(Phone.Do("type lantern"));
+            Assert.Contains("The youth camp hears about a *lantern* left burning in an orchard at harvest.", found);
+            Assert.Contains("+ 1 more result", found);
         }
 
         [Fact]

@@ -31,6 +31,9 @@ namespace MimeTor.Tests
             var refreshed = Phone.Do("pull");
             Assert.Contains("The Well Beside The Road", refreshed);
             Assert.Contains("A Lantern In The Orchard (Revised)", refreshed);
+
+            var letter = Phone.Do("tap A Lantern In The Orchard (Revised)");
+            Assert.Equal(3, Lines(letter).Count(l => l.StartsWith("link Download -> http://127.0.0.1:")));
         }
 
         [Fact]
@@ -84,6 +87,7 @@ namespace MimeTor.Tests
             Assert.Equal("== Notifications", lines[0]);
             Assert.True(lines.IndexOf("Choir Practice Moves") < lines.IndexOf("Parking Lot Repairs"));
             Assert.DoesNotContain("Camp Meeting Dates", lines);
+            Assert.Contains("Choir practice now meets on Thursdays. See the choir page for the new times.", lines);
 
             Phone.Do("tap link the choir page");
             Assert.Contains("open https://church.example/choir", Printed.ToString());

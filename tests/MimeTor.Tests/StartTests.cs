@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using MimeTor.Models;
+using MimeTor.Themes;
 using Xunit;
 
 namespace MimeTor.Tests
@@ -21,6 +22,14 @@ namespace MimeTor.Tests
 
             Assert.StartsWith("== MainPage", Start(toMainPage: false));
         }
+
+        [Fact]
+        public void APhoneInTheLightThemeGetsTheLightTheme()
+        {
+            Environment.SetEnvironmentVariable("MIMETOR_THEME", "Light");
+            Start(toMainPage: false);
+            Assert.IsType<LightTheme>(Phone.App.Resources);
+        }
     }
 
     public class ModelRuleTests
@@ -30,7 +39,7 @@ namespace MimeTor.Tests
         {
             var linked = new Notification { Contents = "Read {0} today", ContentLink = "https://church.example", ContentLinkLabel = "" };
             Assert.Equal("Read ", linked.DisplayComponent(0));
-            Assert.Equal("", linked.DisplayComponent(2));
+            Assert.Equal(" today", linked.DisplayContentsEnd);
             Assert.Equal("https://church.example", linked.DisplayLinkLabel);
 
             var plain = new Notification { Contents = "No link {0} here", ContentLink = "" };
