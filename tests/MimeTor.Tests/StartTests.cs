@@ -27,7 +27,7 @@ namespace MimeTor.Tests
         public void APhoneInTheLightThemeGetsTheLightTheme()
         {
             Environment.SetEnvironmentVariable("MIMETOR_THEME", "Light");
-            Start(toMainPage: false);
+            Start();
             Assert.IsType<LightTheme>(Phone.App.Resources);
         }
     }
