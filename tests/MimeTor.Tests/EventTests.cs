@@ -110,20 +110,13 @@ namespace MimeTor.Tests
             Phone.Do("tap reminder set");
             Assert.Contains("remind me", Phone.Do("answer Remove Reminder"));
             Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
-        }
 
-        [Fact]
-        public async Task EachReminderIsStoredAndRemovedUnderItsOwnId()
-        {
-            Register(1, slot: 1);
-            for (var i = 0; i < 2; i++)
-            {
-                Phone.Do("tap remind me");
-                Phone.Do("answer 1 hour before");
-                Phone.Do("tap reminder set");
-                Phone.Do("answer Remove Reminder");
-                Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
-            }
+            // A second reminder is stored under a new ID and removed under that ID too.
+            Phone.Do("tap remind me");
+            Phone.Do("answer 1 hour before");
+            Phone.Do("tap reminder set");
+            Phone.Do("answer Remove Reminder");
+            Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
         }
 
         [Fact]
