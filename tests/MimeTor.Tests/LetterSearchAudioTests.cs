@@ -42,6 +42,7 @@ namespace MimeTor.Tests
         {
             Start();
             Phone.Do("pull");
+            Phone.WaitFor("The Well Beside The Road");
             Phone.Do("tap The Well Beside The Road");
             var player = Phone.Do("tap link Listen");
             Assert.StartsWith("== ServiceAudioView", player);
@@ -89,6 +90,7 @@ namespace MimeTor.Tests
         {
             Start();
             Phone.Do("pull");
+            Phone.WaitFor("A Lantern In The Orchard (Revised)");
             Phone.Do("tap View All Services");
             var found = Lines(Phone.Do("type lantern"));
             Assert.Contains("The youth camp hears about a *lantern* left burning in an orchard at harvest.", found);

@@ -28,7 +28,8 @@ namespace MimeTor.Tests
         {
             Assert.DoesNotContain("The Well Beside The Road", Start());
 
-            var refreshed = Phone.Do("pull");
+            Phone.Do("pull");
+            var refreshed = Phone.WaitFor("A Lantern In The Orchard (Revised)");
             Assert.Contains("The Well Beside The Road", refreshed);
             Assert.Contains("A Lantern In The Orchard (Revised)", refreshed);
 

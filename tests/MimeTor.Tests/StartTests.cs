@@ -13,9 +13,10 @@ namespace MimeTor.Tests
         {
             var progress = Start(toMainPage: false);
             Assert.StartsWith("== ProgressView", progress);
-            Assert.Contains("Preparation Completed!", progress);
+            Assert.Contains("Preparation Completed!", Phone.WaitFor("Preparation Completed!"));
 
-            var main = Phone.Do("tap continue");
+            Phone.Do("tap continue");
+            var main = Phone.WaitFor("The Gate Of The Vineyard");
             Assert.StartsWith("== MainPage", main);
             Assert.Contains("Seed Time And Harvest", main);
             Assert.Contains("The Gate Of The Vineyard", main);
