@@ -4,7 +4,8 @@ namespace MimeTor.Interfaces
 {
     /// <summary>
     /// The platform's local notifications, got from DependencyService. NotificationReceived is
-    /// raised with an EventReminder when a scheduled notice comes due.
+    /// raised with an EventReminder when a scheduled notice comes due, unless it was cancelled by
+    /// its id.
     /// </summary>
     public interface INotificationManager
     {
@@ -13,5 +14,7 @@ namespace MimeTor.Interfaces
         void Initialize();
 
         void SendNotification(int id, string title, string message, DateTime notifyTime);
+
+        void CancelNotification(int id);
     }
 }

@@ -131,15 +131,15 @@ namespace MimeTor.PageModels
             SsoManager.UpdateVgrLoginStatus(false);
         }
 
-        public override Task InitializeAsync(object navigationData = null)
+        public override async Task InitializeAsync(object navigationData = null)
         {
             ServiceItem = navigationData as Service;
-            LoadEvent();
+            await LoadEvent();
 
-            return base.InitializeAsync(navigationData);
+            await base.InitializeAsync(navigationData);
         }
 
-        private async void LoadEvent()
+        private async Task LoadEvent()
         {
             // A missing or zero event id skips loading, and the previous EventItem is left
             // unchanged.
@@ -218,6 +218,12 @@ namespace MimeTor.PageModels
             //Ensure that there is space still for the registration
             if (!EventItem.TimeSlots.Any(x => (x.Capacity - x.RegistrationTotal) >= SeatsRequested))
             {
+                // Without a waiting list there is nothing to offer, so the request is refused.
+                if (_waitingListSlot == null)
+                {
+                    await _messageService.ShowAsync("Issue Completing Registration", "There are no time slots available for the amount of seats you have requested.", "Close");
+                    return;
+                }
                 var joinWaitlist = await _messageService.ShowConfirmationAsync("Waiting List", "There are no time slots available for the amount of seats you have requested. Would you like to be added to the waiting list for this service?", "Yes", "No");
                 if (joinWaitlist)
                 {
@@ -251,7 +257,8 @@ namespace MimeTor.PageModels
                 }
                 else
                 {
-                    LoadEvent();
+                    // Awaited, so the availability check below reads the event as it is now.
+                    await LoadEvent();
 
                     // Seat availability decides the message. If some slot still fits, the
                     // service's failure text is shown. If none fits, the waiting list is offered,

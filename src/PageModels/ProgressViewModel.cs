@@ -146,8 +146,8 @@ namespace MimeTor.PageModels
         // the user updates the app or app gets installed.
         try
         {
-          // Any exception while importing a service is swallowed, and the posting row is still
-          // saved below, so that posting will be skipped as unchanged on the next run.
+          // A service that fails to import leaves its posting row unsaved, so a later refresh
+          // from the content storage imports it.
           Service s = package.GetServiceById(pItem.ServiceId);
 
           //remove the html 
@@ -171,9 +171,11 @@ namespace MimeTor.PageModels
             }
           }
         }
-        catch (Exception)
+        catch (Exception e)
         {
-
+          App.Log.Error(e, "Importing service {0} failed", pItem.ServiceId);
+          _recordsProcessed++; UpdatePercentage();
+          continue;
         }
         // Inserts a new posting row or updates the existing one so its stored FileHash matches the
         // bundled one.

@@ -52,6 +52,11 @@ namespace MimeTor.PageModels
     /// </summary>
     private int ReminderMinutesBefore;
     private string _remindMeLabel = "remind me";
+    /// <summary>
+    /// The one handler on the shared notification manager; each new page model replaces it, so a
+    /// reminder shows its dialog once and earlier page models are let go.
+    /// </summary>
+    private static EventHandler _notificationReceived;
     #endregion 
     #region Public Properties
 
@@ -152,7 +157,8 @@ namespace MimeTor.PageModels
       SsoManager.UpdateVgrLoginStatus(false);
       _notificationManager = DependencyService.Get<INotificationManager>();
       _notificationManager.Initialize();
-      _notificationManager.NotificationReceived += (sender, args) =>
+      _notificationManager.NotificationReceived -= _notificationReceived;
+      _notificationReceived = (sender, args) =>
       {
         // The notification arguments are cast directly to EventReminder, so other argument types
         // would throw here.
@@ -161,6 +167,7 @@ namespace MimeTor.PageModels
         _messageService.ShowAsync(evtData.Title, evtData.Message, "Close");
 
       };
+      _notificationManager.NotificationReceived += _notificationReceived;
 
     }
 
@@ -221,10 +228,11 @@ namespace MimeTor.PageModels
         var result = await _registrationService.CancelRegistration(SelectedSlot, NameId);
         if (result)
         {
-          // The stored reminder is removed only after the server confirms the cancellation, so a
-          // failed cancel keeps it.
+          // The reminder is cancelled and removed only after the server confirms the cancellation,
+          // so a failed cancel keeps it.
           if (LocalMessage != null)
           {
+            _notificationManager.CancelNotification(LocalMessage.ID);
             await _localNotificationPersistenceService.DeleteLocalNotification(LocalMessage.ID);
             LocalMessage = null;
           }
@@ -283,11 +291,6 @@ namespace MimeTor.PageModels
         {
           string minutesDesc = minutesDescription(minutes);
          
-          HasReminder = true;
-          DoesNotHaveReminder = false;
-          ReminderMinutesBefore = minutes;
-          RemindMeLabel = "reminder set for " + minutesDesc + " before";
-          
           var message = new LocalNotificationMessage
           {
             ServiceId = SelectedSlot.ServiceId,
@@ -302,6 +305,11 @@ namespace MimeTor.PageModels
           var id = await _localNotificationPersistenceService.SaveLocalNotification(message);
           message.ID = id;
           LocalMessage = message;
+          // The reminder shows as set only once it is stored, so a failed save leaves "remind me".
+          HasReminder = true;
+          DoesNotHaveReminder = false;
+          ReminderMinutesBefore = minutes;
+          RemindMeLabel = "reminder set for " + minutesDesc + " before";
           _notificationManager.SendNotification(message.ID, message.Title, message.Message, message.AlertTime);
         }
         else
@@ -318,10 +326,11 @@ namespace MimeTor.PageModels
       try
       {
         // UI state is reset before the delete, so if the delete throws, the label already shows no
-        // reminder while LocalMessage is kept.
+        // reminder while LocalMessage is kept. The scheduled alert is cancelled first.
         HasReminder = false;
         DoesNotHaveReminder = true;
         RemindMeLabel = "remind me";
+        _notificationManager.CancelNotification(LocalMessage.ID);
         await _localNotificationPersistenceService.DeleteLocalNotification(LocalMessage.ID);
         LocalMessage = null;
       }

@@ -147,6 +147,9 @@ namespace MimeTor.PageModels
                 // Asks for up to 999 published services with ServiceTypeId 0. Paging over them
                 // happens locally.
                 var list = await _churchServiceProvider.GetLatestPublishedServices(999, s => s.ServiceTypeId == 0, false);
+                // Once the bar holds text again, a late default list does not replace its results.
+                if (!string.IsNullOrEmpty(SearchText))
+                    return;
                 SearchResultsList = new List<Service>(list);
 
                 // Shows only the first currentPage pages of the full list.
@@ -157,6 +160,7 @@ namespace MimeTor.PageModels
             }
             catch (Exception e)
             {
+                App.Log.Error(e, "Loading the services failed");
             }
         }
 

@@ -207,40 +207,54 @@ namespace MimeTor.PageModels
 			// begins.
 			KeepScrubberUpdated(250);
 
-            var svc = await _churchServiceProvider.GetServiceById(serviceId);
-            ServiceDate = svc.DisplayDate;
-            ServiceLocation = svc.DisplayTime + " at " + svc.Location;
-            ServiceTitle = svc.TapeDate + " " + svc.DisplayTitle;
+            try
+            {
+                var svc = await _churchServiceProvider.GetServiceById(serviceId);
+                ServiceDate = svc.DisplayDate;
+                ServiceLocation = svc.DisplayTime + " at " + svc.Location;
+                ServiceTitle = svc.TapeDate + " " + svc.DisplayTitle;
 
-            var list = await _tabernacleAudioService.GetByServiceId(serviceId);
-            list.ForEach(a => a.ServiceTapeTitle = svc.TapeTitle);
+                var list = await _tabernacleAudioService.GetByServiceId(serviceId);
+                list.ForEach(a => a.ServiceTapeTitle = svc.TapeTitle);
 
-            // Parts are ordered by ServicePart and the first one is selected. An empty list throws
-            // here.
-            list = list.OrderBy(i => i.ServicePart).ToList();
-            SelectedPlaylistItem = list[0];
-            list[0].isSelectedTrack = true;
-            AudioPlayList = new ObservableCollection<TabernacleAudio>(list);
-            // Called with no item, so it either resumes a prepared player or streams the selected
-            // first part.
-            PlayAudio();
+                // Parts are ordered by ServicePart and the first one is selected. An empty list throws
+                // here, and is caught below.
+                list = list.OrderBy(i => i.ServicePart).ToList();
+                SelectedPlaylistItem = list[0];
+                list[0].isSelectedTrack = true;
+                AudioPlayList = new ObservableCollection<TabernacleAudio>(list);
+                // Called with no item, so it either resumes a prepared player or streams the selected
+                // first part.
+                PlayAudio();
+            }
+            catch (Exception e)
+            {
+                // Nothing to play: the play button is hidden, since it would find no part.
+                App.Log.Error(e, "Loading the audio of service {0} failed", serviceId);
+                IsPlayButtonVisible = false;
+                return;
+            }
 
             // Fires when playback state changes
-            player.StateChanged += (object sender, MediaManager.Playback.StateChangedEventArgs args) =>
-            {
-			};
+            player.StateChanged += Player_StateChanged;
 			// Resets the buttons when a track ends so Play is offered again.
-			player.MediaItemFinished += (object sender, MediaManager.Media.MediaItemEventArgs args) =>
-            {
-                IsPlayButtonVisible = true;
-                IsPauseButtonVisible = false;
-            };
+			player.MediaItemFinished += Player_MediaItemFinished;
 
         }
 
+        private void Player_StateChanged(object sender, MediaManager.Playback.StateChangedEventArgs args)
+        {
+        }
+
+        private void Player_MediaItemFinished(object sender, MediaManager.Media.MediaItemEventArgs args)
+        {
+            IsPlayButtonVisible = true;
+            IsPauseButtonVisible = false;
+        }
+
 		/// <summary>
-		/// Polls the player every interval. Returning true keeps the timer running for good,
-		/// including after the page is gone.
+		/// Polls the player every interval while the page is on the navigation stack; once it is
+		/// gone, the timer ends and the player's handlers are removed.
 		/// </summary>
 		void KeepScrubberUpdated(int milliseconds = 250)
 		{
@@ -248,6 +262,12 @@ namespace MimeTor.PageModels
 			var player = CrossMediaManager.Current;
 			Device.StartTimer(TimeSpan.FromMilliseconds(milliseconds), () =>
 			{
+				if (!Application.Current.MainPage.Navigation.NavigationStack.Any(p => p.BindingContext == this))
+				{
+					player.StateChanged -= Player_StateChanged;
+					player.MediaItemFinished -= Player_MediaItemFinished;
+					return false;
+				}
 				if (IsScrubbing)
 					return true;
 				Duration = player.Duration;
@@ -344,11 +364,14 @@ namespace MimeTor.PageModels
 		}
 
         /// <summary>
-        /// Stops the shared player and rewinds it, so no audio carries over to other screens.
+        /// Stops the shared player and rewinds it, so no audio carries over to other screens, and
+        /// removes this page model's handlers from it.
         /// </summary>
         public void Dispose()
 		{
 			var player = CrossMediaManager.Current;
+			player.StateChanged -= Player_StateChanged;
+			player.MediaItemFinished -= Player_MediaItemFinished;
 			player.Stop();
 			player.SeekTo(new TimeSpan(0, 0, 0));
 		}

@@ -19,22 +19,25 @@ namespace MimeTor.Services
         private IBlobService _blobService;
         private IDatabaseService _databaseService;
         private BtContentDatabase _db;
+        // Every method awaits the connection first, so none runs before _db is set.
+        private Task _dbConnection;
 
         public ChurchServiceProvider(IBlobService blobService, IDatabaseService databaseService)
         {
             _blobService = blobService;
             _databaseService = databaseService;
 
-            InitDbConnection();
+            _dbConnection = InitDbConnection();
         }
 
-        private async void InitDbConnection()
+        private async Task InitDbConnection()
         {
             _db = await _databaseService.GetInstance();
         }
 
         public async Task<ObservableCollection<Service>> GetLatestServicesAsync(int recordCount)
         {
+            await _dbConnection;
             var services = await _db.GetItemsAsync<Service>();
 
             return new ObservableCollection<Service>(services.OrderByDescending(s => s.ServiceDate).Take(recordCount));
@@ -42,6 +45,7 @@ namespace MimeTor.Services
 
         public async Task GetLatestServicesFromWebAsync()
         {
+            await _dbConnection;
             var manifest = await _blobService.GetBlobData<ContentManifest>(ApiConstants.BlobStorageUrl, ApiConstants.BlobManifestUrlAll, ApiConstants.BlogStorageSas);
 
             if (manifest.Postings != null)
@@ -102,7 +106,9 @@ namespace MimeTor.Services
                     }
                     catch (Exception ex)
                     {
-
+                        // The posting keeps its old hash, or none, so the next refresh tries again.
+                        App.Log.Error(ex, "Downloading service {0} failed", pItem.ServiceId);
+                        continue;
                     }
 
                     if (currentPItem == null)
@@ -122,6 +128,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Service>> GetServicesAsync()
         {
+            await _dbConnection;
             var services = await _db.GetItemsAsync<Service>();
 
             return new ObservableCollection<Service>(services.OrderByDescending(s => s.ServiceDate));
@@ -129,6 +136,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Service>> GetMostRecentOrUpcomingPublishedService()
         {
+            await _dbConnection;
             await _db.GetItemsAsync<Service>("");
 
             var allServices = await _db.GetItemsAsync<Service>();
@@ -147,6 +155,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Service>> GetLatestPublishedServices(int recordCount, bool removeFirstElement = false)
         {
+            await _dbConnection;
             var services = await _db.GetItemsAsync<Service>();
             var list = services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished).Take(recordCount).ToList();
 
@@ -166,6 +175,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Service>> GetLatestPublishedServices(int recordCount, Func<Service, bool> predicate, bool removeFirstElement = false)
         {
+            await _dbConnection;
             var services = await _db.GetItemsAsync<Service>();
 
             var list = services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished && x.ServiceTypeId == 0).Where(predicate).Take(recordCount).ToList();
@@ -186,15 +196,17 @@ namespace MimeTor.Services
 
         public async Task<Service> GetServiceById(int serviceId)
         {
+            await _dbConnection;
             return await _db.GetItemAsync<Service>(x => x.ServiceId == serviceId);
         }
 
         public async Task<List<Service>> GetPreviousServices(Service item)
         {
+            await _dbConnection;
             if (!String.IsNullOrEmpty(item.TapeDate))
             {
                 var services = await _db.GetItemsAsync<Service>();
-                var servicesInPrevoiusDates = services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished).Where(x => x.TapeDate.ToUpper()==item.TapeDate.ToUpper()).Where(x=> x.ServiceId!=item.ServiceId).ToList();
+                var servicesInPrevoiusDates = services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished).Where(x => x.TapeDate?.ToUpper()==item.TapeDate.ToUpper()).Where(x=> x.ServiceId!=item.ServiceId).ToList();
 
                 return servicesInPrevoiusDates;
             }
@@ -203,6 +215,7 @@ namespace MimeTor.Services
 
         public async Task<List<Service>> SearchServices(string searchText)
         {
+            await _dbConnection;
             string sqlQuery = String.Format("select * from Service where (TapeTitle like '%{0}%' or HtmlFreeLetter like '%{0}%' or TapeDate like '%{0}%') and ServiceTypeId NOT IN (1,2)", searchText?.Replace("'", "''"));
 
             var searchResult = await _db.GetItemsAsync<Service>(sqlQuery);
@@ -213,7 +226,7 @@ namespace MimeTor.Services
             {
                 var normalizedSearchValue = $"(?<!<[^>]*){escapedSearchText}";
 
-                    c.TapeDateSnippet = !string.IsNullOrEmpty(c.TapeDate.ToUpper()) ?
+                    c.TapeDateSnippet = !string.IsNullOrEmpty(c.TapeDate) ?
                     Regex.Replace(c.TapeDate.ToUpper(), escapedSearchText, (m) => SearchResultMarker(m.Value), RegexOptions.IgnoreCase) : null;
 
                     c.TapeTitleSnippet = !string.IsNullOrEmpty(c.TapeTitle) ?

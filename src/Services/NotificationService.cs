@@ -22,16 +22,18 @@ namespace MimeTor.Services
         private IDatabaseService _databaseService;
 
         private BtContentDatabase _db;
+        // Every method awaits the connection first, so none runs before _db is set.
+        private Task _dbConnection;
 
         public NotificationService(IBlobService blobService, IDatabaseService databaseService)
         {
             _blobService = blobService;
             _databaseService = databaseService;
-            // Not awaited; _db is null until the shared instance has been obtained.
-            InitDbConnection();
+            // Not awaited here; _db is null until the shared instance has been obtained.
+            _dbConnection = InitDbConnection();
         }
 
-        private async void InitDbConnection()
+        private async Task InitDbConnection()
         {
             _db = await _databaseService.GetInstance();
         }
@@ -50,6 +52,7 @@ namespace MimeTor.Services
 
         private async Task RefreshNotificationsFromWebAsync()
         {
+            await _dbConnection;
             NotificationManifest manifest = await _blobService.GetBlobData<NotificationManifest>(ApiConstants.BlobStorageUrl, ApiConstants.NotificationManifestUrl, ApiConstants.BlogStorageSas);
             // A manifest with no postings returns before anything is deleted, so local notices
             // stay as they are.
@@ -94,10 +97,12 @@ namespace MimeTor.Services
                 }
                 catch (Exception ex)
                 {
-                    // failed file
+                    // failed file: the manifest entry keeps its old hash, or none, so the next
+                    // sync downloads the notice again.
+                    App.Log.Error(ex, "Downloading notice {0} failed", item.PageId);
+                    continue;
                 }
-                // The manifest entry is saved even when the download failed, so its hash is
-                // recorded either way.
+                // The manifest entry is saved once the notice is stored, recording its hash.
                 if (existingItem== null)
                     await _db.SaveItemAsync(item, x => x.PageId == item.PageId);
                 else
@@ -117,6 +122,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Notification>> GetLatestNotificationsAsync(int recordCount)
         {
+            await _dbConnection;
             var allnotices = await _db.GetItemsAsync<Notification>();
             // Newest first, keeps only published notices, then takes at most recordCount.
             var notices = allnotices.OrderByDescending(s => s.PublishDate).Where(n => n.IsNotificationPublished).Take(recordCount);
@@ -127,6 +133,7 @@ namespace MimeTor.Services
 
         public async Task<ObservableCollection<Notification>> GetNotificationsAsync()
         {
+            await _dbConnection;
             var notices = await _db.GetItemsAsync<Notification>();
             return new ObservableCollection<Notification>(notices);
         }
@@ -136,6 +143,7 @@ namespace MimeTor.Services
         /// </summary>
         public async void updateNotification(Notification n)
         {
+            await _dbConnection;
             await _db.UpdateItemAsync(n);
         }
     }

@@ -19,19 +19,22 @@ namespace MimeTor.Services
     {
         private IDatabaseService _databaseService;
         private BtContentDatabase _db = null;
+        // Every method awaits the connection first, so none runs before _db is set.
+        private Task _dbConnection;
         public RegistrationService(IDatabaseService databaseService)
         {
             _databaseService = databaseService;
-            InitDbConnection();
+            _dbConnection = InitDbConnection();
         }
 
-        private async void InitDbConnection()
+        private async Task InitDbConnection()
         {
             _db = await _databaseService.GetInstance();
         }
 
         public async Task<ObservableCollection<Registration>> GetAllRegistrations(int nameId = 0)
         {
+            await _dbConnection;
             var data = await _db.GetItemsAsync<Registration>();
             // A nameId of zero or less gives an empty list instead of every stored registration.
             if (nameId > 0)
@@ -42,11 +45,13 @@ namespace MimeTor.Services
 
         public async Task<Registration> GetRegistrationByServiceId(int serviceId)
         {
+            await _dbConnection;
             return await _db.GetItemAsync<Registration>(s => s.ServiceId == serviceId);
         }
 
         public async Task GetRegistrationHistoryFromWeb(int nameId)
         {
+            await _dbConnection;
             string baseUrl = ApiConstants.ApiServerUrl;
             string url = String.Format(ApiConstants.ApiPrimaryEventRegistationGetByAccountId, nameId);
             // Stored rows left over after the server list has been matched by event are treated as
@@ -77,6 +82,7 @@ namespace MimeTor.Services
 
         public async Task<(bool success, string msg)> SaveRegistration(Registration reg)
         {
+            await _dbConnection;
             string baseUrl = ApiConstants.ApiServerUrl;
             string url = String.Format(ApiConstants.ApiPrimaryEventRegistrationEndpoint, reg.TimeSlotId, reg.NameId, reg.Participants);
             string res = await ApiUtil.PostData(baseUrl, url, new { }, true);
@@ -105,6 +111,7 @@ namespace MimeTor.Services
 
         public async Task<bool> CancelRegistration(Registration r, int nameId)
         {
+            await _dbConnection;
             string baseUrl = ApiConstants.ApiServerUrl;
             string url = String.Format(ApiConstants.ApiPrimaryEventUnRegisterEndpointByTimeSlotNameId, r.TimeSlotId, nameId);
             bool deleted = await ApiUtil.DeleteData(baseUrl, url, new { });

@@ -13,21 +13,24 @@ namespace MimeTor.Services
     {
         private IDatabaseService _databaseService;
         private BtContentDatabase _db;
+        // Every method awaits the connection first, so none runs before _db is set.
+        private Task _dbConnection;
 
         public TabernacleAudioService(IDatabaseService databaseService)
         {
             _databaseService = databaseService;
-            InitDbConnection();
+            _dbConnection = InitDbConnection();
         }
 
-        private async void InitDbConnection()
+        private async Task InitDbConnection()
         {
-            // Runs without being awaited; GetByServiceId fails while _db is still null.
+            // Runs without being awaited; GetByServiceId waits for it.
             _db = await _databaseService.GetInstance();
         }
 
         public async Task<List<TabernacleAudio>> GetByServiceId(int serviceId)
         {
+            await _dbConnection;
             // Every audio entry stored for the service.
             return await _db.GetItemsAsync<TabernacleAudio>(x => x.ServiceId == serviceId);
         }

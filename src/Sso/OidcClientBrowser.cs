@@ -11,7 +11,16 @@ namespace MimeTor.Sso
         public async Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default)
         {
             App.Log.Information("callbackUrl? {0}, {1}", options.StartUrl, options.EndUrl);
-            WebAuthenticatorResult result = await WebAuthenticator.AuthenticateAsync(new Uri(options.StartUrl), new Uri(options.EndUrl));
+            WebAuthenticatorResult result;
+            try
+            {
+                result = await WebAuthenticator.AuthenticateAsync(new Uri(options.StartUrl), new Uri(options.EndUrl));
+            }
+            catch (TaskCanceledException)
+            {
+                // The member closed the browser before the sign-in came back.
+                return new BrowserResult { ResultType = BrowserResultType.UserCancel };
+            }
             // Logout needs no callback parsing; the start URL itself is returned as the success
             // response.
             if (options.StartUrl.Contains("endsession"))
@@ -31,15 +40,17 @@ namespace MimeTor.Sso
         }
 
         /// <summary>
-        /// Each key must be present in the returned properties; a null result yields empty values.
+        /// A key missing from the returned properties, or a null result, yields an empty value; an
+        /// error the provider returned is passed on, so the login ends with that error.
         /// </summary>
         private string ParseAuthenticatorResult(WebAuthenticatorResult result, string redirect)
         {
-            string code = result?.Properties["code"];
-            string scope = result?.Properties["scope"];
-            string state = result?.Properties["state"];
-            string sessionState = result?.Properties["session_state"];
-            return redirect + "#code=" + code + "&scope=" + scope + "&state=" + state + "&session_state=" + sessionState;
+            string code = result?.Get("code");
+            string scope = result?.Get("scope");
+            string state = result?.Get("state");
+            string sessionState = result?.Get("session_state");
+            string error = result?.Get("error");
+            return redirect + "#code=" + code + "&scope=" + scope + "&state=" + state + "&session_state=" + sessionState + (error == null ? "" : "&error=" + error);
         }
     }
 }

@@ -115,11 +115,24 @@ namespace MimeTor.Util
 
         public string FontBase64(string filename)
         {
-            // The resource is read as text and re-encoded as UTF-8 before Base64, so binary font
-            // bytes that are not valid UTF-8 do not survive the round trip.
-            var fontStr = ReadResource($"Static.Fonts.{filename}");
-            var fontBytes = System.Text.Encoding.UTF8.GetBytes(fontStr);
-            return Convert.ToBase64String(fontBytes);
+            // The resource's bytes are encoded as they are, since a font is binary and not text;
+            // like ReadResource, a missing resource gives "".
+            try
+            {
+                var assembly = Assembly.GetExecutingAssembly();
+                string resourceName = assembly.GetManifestResourceNames().Single(str => str.EndsWith($"Static.Fonts.{filename}"));
+                using (Stream stream = assembly.GetManifestResourceStream(resourceName))
+                using (var fontBytes = new MemoryStream())
+                {
+                    stream.CopyTo(fontBytes);
+                    return Convert.ToBase64String(fontBytes.ToArray());
+                }
+            }
+            catch (Exception err)
+            {
+                App.Log.Error(err, "");
+            }
+            return "";
         }
 
         /// <summary>

@@ -92,6 +92,11 @@ namespace Xamarin.Essentials
         }
 
         public Dictionary<string, string> Properties { get; }
+
+        /// <summary>
+        /// The value of a returned parameter, or null when the address did not carry it.
+        /// </summary>
+        public string Get(string key) => Properties.TryGetValue(key, out var value) ? value : null;
     }
 
     public static class WebAuthenticator

@@ -1,5 +1,6 @@
 // Part of the server stand-in: the sign-in provider of both accounts, an OpenID Connect provider
-// at {base}/sso. Its authorize endpoint signs in the member of its data; codes need their PKCE
+// at {base}/sso. Its authorize endpoint signs in the member of its data and answers with the code,
+// the state and a session state, as a provider does (no scope); codes need their PKCE
 // verifier; identity tokens are signed with a key made at start and published as its key set.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
@@ -67,7 +68,6 @@ static class SignIn
             var redirect = QueryHelpers.AddQueryString(q["redirect_uri"], new Dictionary<string, string>
             {
                 ["code"] = code,
-                ["scope"] = q["scope"],
                 ["state"] = q["state"],
                 ["session_state"] = Random()
             });

@@ -2,9 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using MimeTor.Data;
 using MimeTor.Interfaces;
 using MimeTor.Models;
@@ -92,6 +96,35 @@ namespace MimeTor.Tests
             }
             // A bundled service that is always among the previous ones.
             return Phone.WaitFor("The Gate Of The Vineyard");
+        }
+
+        /// <summary>
+        /// Runs a sync against a content storage whose manifests are the stub's but whose files
+        /// can't be downloaded, then points the app at the stub again.
+        /// </summary>
+        protected static async Task SyncWithoutFiles(Func<Task> sync)
+        {
+            var stub = Environment.GetEnvironmentVariable("MIMETOR_STORAGE_URL");
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls("http://127.0.0.1:0");
+            await using var storage = builder.Build();
+            storage.MapGet("/{kind}/manifest.json", async (string kind) =>
+            {
+                using var client = new HttpClient();
+                var manifest = await client.GetStringAsync(stub + "/" + kind + "/manifest.json");
+                return Results.Text(manifest.Replace(stub, "http://127.0.0.1:9"), "application/json");
+            });
+            await storage.StartAsync();
+            Environment.SetEnvironmentVariable("MIMETOR_STORAGE_URL", storage.Urls.First());
+            try
+            {
+                await sync();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MIMETOR_STORAGE_URL", stub);
+            }
         }
 
         protected static string[] Lines(string screen) => screen.Split(Environment.NewLine);

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using MimeTor.Models;
 using MimeTor.Services;
@@ -76,6 +78,40 @@ namespace MimeTor.Tests
         }
 
         [Fact]
+        public async Task ASlotFilledMeanwhileGetsTheWaitingListOfferAfterTheFailedSave()
+        {
+            var page = OpenRegistration();
+            for (var i = 1; i < 6; i++)
+                Phone.Do("tap +");
+            Phone.Do("tap " + Slot(page));
+            // Other members take every seat while the page is open.
+            using (var api = new HttpClient())
+            {
+                var url = Environment.GetEnvironmentVariable("MIMETOR_API_URL");
+                (await api.PostAsync(url + "/api/registrations/5011/9001/6", null)).EnsureSuccessStatusCode();
+                (await api.PostAsync(url + "/api/registrations/5012/9002/12", null)).EnsureSuccessStatusCode();
+            }
+            Assert.Contains("alert: Waiting List:", Phone.Do("tap Submit"));
+            Assert.Contains("WAITING LIST", Phone.Do("answer Yes"));
+        }
+
+        [Fact]
+        public void AnEventWithoutAWaitingListRefusesMoreSeatsThanItsSlotsHold()
+        {
+            Start();
+            Phone.Do("pull");
+            Phone.WaitFor("Spring Communion");
+            Phone.Do("tap Spring Communion");
+            Phone.Do("tap link Sign In");
+            Phone.WaitFor("== EventDetail");
+            for (var i = 1; i < 13; i++)
+                Phone.Do("tap +");
+            var refused = Phone.Do("tap Submit");
+            Assert.Contains("alert: Issue Completing Registration: There are no time slots available", refused);
+            Assert.StartsWith("== EventDetail", Phone.Do("answer Close"));
+        }
+
+        [Fact]
         public void AMemberAlreadyRegisteredGetsTheReceiptFromTheAnnouncement()
         {
             Register(2);
@@ -89,6 +125,8 @@ namespace MimeTor.Tests
             var announcement = Phone.Do("tap View Announcement");
             Assert.StartsWith("== EventAnnouncement", announcement);
             Assert.DoesNotContain("Sign In", announcement);
+            Phone.Do("go thetable://58-0302M");
+            Assert.Contains("launch thetable://58-0302M", Printed.ToString());
         }
 
         [Fact]
@@ -117,6 +155,42 @@ namespace MimeTor.Tests
             Phone.Do("tap reminder set");
             Phone.Do("answer Remove Reminder");
             Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
+        }
+
+        [Fact]
+        public void OnlyTheReminderStillSetIsDeliveredAndOnlyOnce()
+        {
+            // The first slot starts 31 minutes after the server, so its reminder 30 minutes before
+            // comes due a minute after it.
+            var clock = Stopwatch.StartNew();
+            Register(1);
+            Phone.Do("tap remind me");
+            Phone.Do("answer 30 minutes before");
+            Phone.Do("tap Cancel Reservation");
+            Phone.Do("answer Yes");
+            Phone.Do("answer Close");
+
+            Phone.Do("tap Silent Prayer");
+            Phone.Do("tap link Sign In");
+            Phone.Do("tap " + Slot(Phone.WaitFor("== EventDetail")));
+            Phone.Do("tap Submit");
+            Phone.Do("tap remind me");
+            Phone.Do("answer 30 minutes before");
+            Phone.Do("tap reminder set");
+            Phone.Do("answer Remove Reminder");
+            Phone.Do("tap Close");
+
+            Phone.Do("tap Silent Prayer");
+            Phone.Do("tap link Sign In");
+            Phone.WaitFor("== RegistrationReceipt");
+            Phone.Do("tap remind me");
+            Assert.Contains("reminder set for 30 minutes before", Phone.Do("answer 30 minutes before"));
+            Phone.Do("tap Close");
+
+            Phone.Do("wait " + Math.Max(0, 65 - (int)clock.Elapsed.TotalSeconds));
+            Assert.Single(Lines(Printed.ToString()), l => l.StartsWith("notification "));
+            Assert.Contains("alert: Silent Prayer: The time that you signed up", Phone.Screen());
+            Assert.DoesNotContain("alert:", Phone.Do("answer Close"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading;
 using MimeTor.PageModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace MimeTor.Tests
@@ -61,6 +62,28 @@ namespace MimeTor.Tests
             var ended = Phone.Do("wait 6");
             Assert.Equal(2, Lines(ended).Count(l => l == "0:00:05"));
             Assert.Contains("[ic_play_solid]", ended);
+
+            // A player page that was left no longer follows the player.
+            var left = (ServiceAudioViewModel)((NavigationPage)Phone.App.MainPage).CurrentPage.BindingContext;
+            Phone.Do("back");
+            var leftAt = left.Position;
+            Phone.Do("tap link Listen");
+            Phone.Do("wait 1.5");
+            Assert.Equal(leftAt, left.Position);
+        }
+
+        [Fact]
+        public void AServiceWithoutAudioPartsOpensThePlayerWithNothingToPlay()
+        {
+            Start();
+            Phone.Do("pull");
+            Phone.WaitFor("The Shepherd At The Well");
+            Phone.Do("tap The Shepherd At The Well");
+            var player = Phone.Do("tap link Listen");
+            Assert.StartsWith("== ServiceAudioView", player);
+            Assert.Contains("65-0221M The Shepherd At The Well", player);
+            Assert.DoesNotContain("[ic_play_solid]", player);
+            Assert.DoesNotContain("unhandled", Printed.ToString());
         }
 
         // The position label stands above the length label, which stands above the play button.

@@ -60,6 +60,15 @@ namespace MimeTor.Tests
         }
 
         [Fact]
+        public async Task AServiceThatFailedToDownloadIsDownloadedOnTheNextRefresh()
+        {
+            Start();
+            await SyncWithoutFiles(() => Resolve<IChurchServiceProvider>().GetLatestServicesFromWebAsync());
+            Phone.Do("pull");
+            Assert.Contains("The Well Beside The Road", Phone.WaitFor("The Well Beside The Road"));
+        }
+
+        [Fact]
         public void TappedServicesAndFooterLinksOpenTheirPages()
         {
             Start();
@@ -92,6 +101,15 @@ namespace MimeTor.Tests
 
             Phone.Do("tap link the choir page");
             Assert.Contains("open https://church.example/choir", Printed.ToString());
+        }
+
+        [Fact]
+        public async Task ANoticeThatFailedToDownloadIsDownloadedOnTheNextSync()
+        {
+            Start();
+            await SyncWithoutFiles(() => Resolve<INotificationService>().GetLatesNotificationsFromWebAsync());
+            Phone.Do("tap notifications");
+            Assert.Contains("Choir Practice Moves", Phone.WaitFor("Choir Practice Moves"));
         }
     }
 }
