@@ -91,8 +91,10 @@ namespace MimeTor.Tests
                 (await api.PostAsync(url + "/api/registrations/5011/9001/6", null)).EnsureSuccessStatusCode();
                 (await api.PostAsync(url + "/api/registrations/5012/9002/12", null)).EnsureSuccessStatusCode();
             }
-            Assert.Contains("alert: Waiting List:", Phone.Do("tap Submit"));
-            Assert.Contains("WAITING LIST", Phone.Do("answer Yes"));
+            Phone.Do("tap Submit");
+            Assert.Contains("alert: Waiting List:", Phone.WaitFor("alert: Waiting List:"));
+            Phone.Do("answer Yes");
+            Assert.Contains("WAITING LIST", Phone.WaitFor("WAITING LIST"));
         }
 
         [Fact]

@@ -45,7 +45,9 @@ namespace MimeTor.Tests
             Phone.Do("pull");
             Phone.WaitFor("The Well Beside The Road");
             Phone.Do("tap The Well Beside The Road");
-            var player = Phone.Do("tap link Listen");
+            // The part's length is known once its file has been read.
+            Phone.Do("tap link Listen");
+            var player = Phone.WaitFor("0:00:03");
             Assert.StartsWith("== ServiceAudioView", player);
             Assert.Contains("0:00:03", player);
             Assert.Contains("[ic_pause_solid]", player);
@@ -79,7 +81,8 @@ namespace MimeTor.Tests
             Phone.Do("pull");
             Phone.WaitFor("The Shepherd At The Well");
             Phone.Do("tap The Shepherd At The Well");
-            var player = Phone.Do("tap link Listen");
+            Phone.Do("tap link Listen");
+            var player = Phone.Do("wait 1");
             Assert.StartsWith("== ServiceAudioView", player);
             Assert.Contains("65-0221M The Shepherd At The Well", player);
             Assert.DoesNotContain("[ic_play_solid]", player);
