@@ -38,15 +38,23 @@ namespace MimeTor.Tests
 
     public class AudioTests : AppTest
     {
-        [Fact]
-        public void PlaysPausesAndSwitchesTheServiceParts()
+        /// <summary>
+        /// Opens the player from the letter of a service that the content storage adds.
+        /// </summary>
+        void OpenPlayer(string service)
         {
             Start();
             Phone.Do("pull");
-            Phone.WaitFor("The Well Beside The Road");
-            Phone.Do("tap The Well Beside The Road");
-            // The part's length is known once its file has been read.
+            Phone.WaitFor(service);
+            Phone.Do("tap " + service);
             Phone.Do("tap link Listen");
+        }
+
+        [Fact]
+        public void PlaysPausesAndSwitchesTheServiceParts()
+        {
+            OpenPlayer("The Well Beside The Road");
+            // The part's length is known once its file has been read.
             var player = Phone.WaitFor("0:00:03");
             Assert.StartsWith("== ServiceAudioView", player);
             Assert.Contains("0:00:03", player);
@@ -77,11 +85,7 @@ namespace MimeTor.Tests
         [Fact]
         public void AServiceWithoutAudioPartsOpensThePlayerWithNothingToPlay()
         {
-            Start();
-            Phone.Do("pull");
-            Phone.WaitFor("The Shepherd At The Well");
-            Phone.Do("tap The Shepherd At The Well");
-            Phone.Do("tap link Listen");
+            OpenPlayer("The Shepherd At The Well");
             var player = Phone.Do("wait 1");
             Assert.StartsWith("== ServiceAudioView", player);
             Assert.Contains("65-0221M The Shepherd At The Well", player);
