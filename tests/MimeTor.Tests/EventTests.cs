@@ -71,7 +71,9 @@ namespace MimeTor.Tests
             for (var i = 1; i < 13; i++)
                 Phone.Do("tap +");
             Assert.Contains("alert: Waiting List:", Phone.Do("tap Submit"));
-            var receipt = Phone.Do("answer Yes");
+            // The waiting-list registration is sent to the API before the receipt opens.
+            Phone.Do("answer Yes");
+            var receipt = Phone.WaitFor("== RegistrationReceipt");
             Assert.StartsWith("== RegistrationReceipt", receipt);
             Assert.Contains("WAITING LIST", receipt);
             Assert.DoesNotContain("SPOTS ARE RESERVED", receipt);
@@ -101,8 +103,9 @@ namespace MimeTor.Tests
         public void AnEventWithoutAWaitingListRefusesMoreSeatsThanItsSlotsHold()
         {
             Start();
+            // The stored Spring Communion is past; the pulled one, upcoming, comes with the new service.
             Phone.Do("pull");
-            Phone.WaitFor("Spring Communion");
+            Phone.WaitFor("The Well Beside The Road");
             Phone.Do("tap Spring Communion");
             Phone.Do("tap link Sign In");
             Phone.WaitFor("== EventDetail");
@@ -141,7 +144,9 @@ namespace MimeTor.Tests
             Phone.Do("answer Close");
 
             Phone.Do("tap remind me");
-            Assert.Contains("reminder set for 1 hour before", Phone.Do("answer 1 hour before"));
+            // The reminder shows as set once it is stored.
+            Phone.Do("answer 1 hour before");
+            Assert.Contains("reminder set for 1 hour before", Phone.WaitFor("reminder set for 1 hour before"));
             var reminder = await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104);
             var slot = (await Resolve<IRegistrationService>().GetRegistrationByServiceId(104)).StartTime;
             Assert.Equal(slot.AddMinutes(-60), reminder.AlertTime);
@@ -154,6 +159,7 @@ namespace MimeTor.Tests
             // A second reminder is stored under a new ID and removed under that ID too.
             Phone.Do("tap remind me");
             Phone.Do("answer 1 hour before");
+            Phone.WaitFor("reminder set");
             Phone.Do("tap reminder set");
             Phone.Do("answer Remove Reminder");
             Assert.Null(await Resolve<ILocalNotificationPersistenceService>().GetByServiceId(104));
@@ -168,16 +174,20 @@ namespace MimeTor.Tests
             Register(1);
             Phone.Do("tap remind me");
             Phone.Do("answer 30 minutes before");
+            Phone.WaitFor("reminder set");
             Phone.Do("tap Cancel Reservation");
             Phone.Do("answer Yes");
+            Phone.WaitFor("successfully cancelled");
             Phone.Do("answer Close");
 
             Phone.Do("tap Silent Prayer");
             Phone.Do("tap link Sign In");
             Phone.Do("tap " + Slot(Phone.WaitFor("== EventDetail")));
             Phone.Do("tap Submit");
+            Phone.WaitFor("== RegistrationReceipt");
             Phone.Do("tap remind me");
             Phone.Do("answer 30 minutes before");
+            Phone.WaitFor("reminder set");
             Phone.Do("tap reminder set");
             Phone.Do("answer Remove Reminder");
             Phone.Do("tap Close");
@@ -186,7 +196,8 @@ namespace MimeTor.Tests
             Phone.Do("tap link Sign In");
             Phone.WaitFor("== RegistrationReceipt");
             Phone.Do("tap remind me");
-            Assert.Contains("reminder set for 30 minutes before", Phone.Do("answer 30 minutes before"));
+            Phone.Do("answer 30 minutes before");
+            Assert.Contains("reminder set for 30 minutes before", Phone.WaitFor("reminder set for 30 minutes before"));
             Phone.Do("tap Close");
 
             Phone.Do("wait " + Math.Max(0, 65 - (int)clock.Elapsed.TotalSeconds));
