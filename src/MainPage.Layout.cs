@@ -1,10 +1,8 @@
 using MimeTor.Services;
 using MimeTor.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 namespace MimeTor
 {
-    [XamlFilePath("Pages/MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
         private Grid HeaderGrid;
@@ -178,14 +176,7 @@ namespace MimeTor
                 Spacing = 0
             };
             UpcomingServicesList.SetBinding(BindableLayout.ItemsSourceProperty, "UpcomingServices");
-            var upcomingServicesTemplate = new DataTemplate();
-            var upcomingServicesLoader = new UpcomingServicesTemplate
-            {
-                parentValues = new object[] { upcomingServicesTemplate, UpcomingServicesList, contentLayout, scrollView, refreshView, pageLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)upcomingServicesTemplate).LoadTemplate = upcomingServicesLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(UpcomingServicesList, upcomingServicesTemplate);
+            BindableLayout.SetItemTemplate(UpcomingServicesList, new DataTemplate(LoadUpcomingServiceTemplate));
             contentLayout.Children.Add(UpcomingServicesList);
 
             // Previous services
@@ -205,14 +196,7 @@ namespace MimeTor
                 Spacing = 0
             };
             ServicesList.SetBinding(BindableLayout.ItemsSourceProperty, "Services");
-            var servicesTemplate = new DataTemplate();
-            var servicesLoader = new ServicesTemplate
-            {
-                parentValues = new object[] { servicesTemplate, ServicesList, contentLayout, scrollView, refreshView, pageLayout, this },
-                root = this
-            };
-            ((Xamarin.Forms.Internals.IDataTemplate)servicesTemplate).LoadTemplate = servicesLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(ServicesList, servicesTemplate);
+            BindableLayout.SetItemTemplate(ServicesList, CreateServiceItemTemplate());
             contentLayout.Children.Add(ServicesList);
 
             var viewAllButton = new Button
