@@ -29,6 +29,6 @@ namespace MimeTor.Api
         public const string NotificationManifestUrl = "/notices/manifest.json";
 
         // Read-only shared access signature appended to every storage address.
-        public const string BlogStorageSas = "?sv=2020-08-04&sp=r";
+        public const string BlobStorageSas = "?sv=2020-08-04&sp=r";
     }
 }

@@ -46,7 +46,7 @@ namespace MimeTor.Services
         public async Task GetLatestServicesFromWebAsync()
         {
             await _dbConnection;
-            var manifest = await _blobService.GetBlobData<ContentManifest>(ApiConstants.BlobStorageUrl, ApiConstants.BlobManifestUrlAll, ApiConstants.BlogStorageSas);
+            var manifest = await _blobService.GetBlobData<ContentManifest>(ApiConstants.BlobStorageUrl, ApiConstants.BlobManifestUrlAll, ApiConstants.BlobStorageSas);
 
             if (manifest.Postings != null)
             {
@@ -72,10 +72,10 @@ namespace MimeTor.Services
                     try
                     {
                         // Download and save the Service data
-                        var s = await ApiUtil.GetBlobFile<Service>(manifest.BaseUrl.Replace("{SERVICEID}", pItem.ServiceId.ToString()).Replace("{SAS}",""), ApiConstants.BlogStorageSas);
+                        var s = await ApiUtil.GetBlobFile<Service>(manifest.BaseUrl.Replace("{SERVICEID}", pItem.ServiceId.ToString()).Replace("{SAS}",""), ApiConstants.BlobStorageSas);
                         if (!String.IsNullOrEmpty(s.Letter))
                         {
-                            s.HtmlFreeLetter = Regex.Replace(s.Letter, "<.*?>", String.Empty).ToString();
+                            s.HtmlFreeLetter = Regex.Replace(s.Letter, "<.*?>", String.Empty);
                             s.HtmlFreeLetter = WebUtility.HtmlDecode(s.HtmlFreeLetter);
                         }
 
@@ -206,9 +206,7 @@ namespace MimeTor.Services
             if (!String.IsNullOrEmpty(item.TapeDate))
             {
                 var services = await _db.GetItemsAsync<Service>();
-                var servicesInPrevoiusDates = services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished).Where(x => x.TapeDate?.ToUpper()==item.TapeDate.ToUpper()).Where(x=> x.ServiceId!=item.ServiceId).ToList();
-
-                return servicesInPrevoiusDates;
+                return services.OrderByDescending(x => x.ServiceDate).Where(x => x.IsServicePublished).Where(x => x.TapeDate?.ToUpper()==item.TapeDate.ToUpper()).Where(x=> x.ServiceId!=item.ServiceId).ToList();
             }
             return new List<Service>();
         }
@@ -244,7 +242,7 @@ namespace MimeTor.Services
 
                             // first result
                             if (doesLetterHasSearchValue.Count > 0)
-                                c.LetterTextSnippet = Regex.Replace((StripHTML(doesLetterHasSearchValue[0])), escapedSearchText, (m) => SearchResultMarker(m.Value), RegexOptions.IgnoreCase);
+                                c.LetterTextSnippet = Regex.Replace(StripHTML(doesLetterHasSearchValue[0]), escapedSearchText, (m) => SearchResultMarker(m.Value), RegexOptions.IgnoreCase);
 
                             if (doesLetterHasSearchValue.Count > 1)
                             {
@@ -259,9 +257,7 @@ namespace MimeTor.Services
                 return c;
             }).ToList();
 
-            var l = list.Where(s => s.IsServicePublished).OrderByDescending(service => service.ServiceDate).ToList();
-
-            return l;
+            return list.Where(s => s.IsServicePublished).OrderByDescending(service => service.ServiceDate).ToList();
         }
 
         public List<string> GetAllParagraphsFromHtml(string HtmlContent)

@@ -53,7 +53,7 @@ namespace MimeTor.Services
         private async Task RefreshNotificationsFromWebAsync()
         {
             await _dbConnection;
-            NotificationManifest manifest = await _blobService.GetBlobData<NotificationManifest>(ApiConstants.BlobStorageUrl, ApiConstants.NotificationManifestUrl, ApiConstants.BlogStorageSas);
+            NotificationManifest manifest = await _blobService.GetBlobData<NotificationManifest>(ApiConstants.BlobStorageUrl, ApiConstants.NotificationManifestUrl, ApiConstants.BlobStorageSas);
             // A manifest with no postings returns before anything is deleted, so local notices
             // stay as they are.
             if (manifest.Postings == null)
@@ -86,12 +86,11 @@ namespace MimeTor.Services
                 {
                     // The page ID is put into the manifest's URL template and the {SAS}
                     // placeholder is emptied, because the SAS is passed on its own.
-                    var result = await ApiUtil.GetBlobFile<Notification>(
+                    var n = await ApiUtil.GetBlobFile<Notification>(
                         manifest.BaseUrl.Replace("{PAGEID}", item.PageId.ToString()).Replace("{SAS}", ""),
-                        ApiConstants.BlogStorageSas
+                        ApiConstants.BlobStorageSas
                     );
 
-                    Notification n = (Notification)result;
                     await _db.SaveItemAsync(n, x => x.PageId == n.PageId);
 
                 }
@@ -126,9 +125,8 @@ namespace MimeTor.Services
             var allnotices = await _db.GetItemsAsync<Notification>();
             // Newest first, keeps only published notices, then takes at most recordCount.
             var notices = allnotices.OrderByDescending(s => s.PublishDate).Where(n => n.IsNotificationPublished).Take(recordCount);
-            
-            var NoticeList = new ObservableCollection<Notification>(notices);         
-            return NoticeList;
+
+            return new ObservableCollection<Notification>(notices);
         }
 
         public async Task<ObservableCollection<Notification>> GetNotificationsAsync()
