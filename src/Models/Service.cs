@@ -720,7 +720,7 @@ namespace MimeTor.Models
                     // Tape Service
                     case 0:
                         // TapeMilliseconds is the total service time to add to the ServiceDate
-                        return ServiceDate.AddMilliseconds((double)TapeMilliseconds);
+                        return ServiceDate.AddMilliseconds(TapeMilliseconds);
 
                     // Cottage Prayer
                     case 1:

@@ -191,8 +191,7 @@ namespace MimeTor.PageModels
                 t.IsSelected = false;
             });
             var index = timeSlots.IndexOf(slot);
-            var foundTimeSlot = timeSlots[index];
-            foundTimeSlot.IsSelected = true;
+            timeSlots[index].IsSelected = true;
 
             var eventItem = EventItem;
             // The list is modified in place. Re-setting EventItem below is what makes the view
@@ -297,8 +296,7 @@ namespace MimeTor.PageModels
 
         private void SsoManager_SsoCredentialsChanged(object sender, EventArgs e)
         {
-            var log = App.Log;
-            log.Information("Credentials have changed!");
+            App.Log.Information("Credentials have changed!");
 
             // Events without a sender carry no credentials and are ignored.
             if (sender == null)

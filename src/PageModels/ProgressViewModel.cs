@@ -156,7 +156,7 @@ namespace MimeTor.PageModels
 
             // Strips tags non-greedily before decoding entities, so escaped text such as
             // "&lt;b&gt;" survives as literal "<b>" rather than being removed as a tag.
-            s.HtmlFreeLetter = Regex.Replace(s.Letter, @"<.*?>", string.Empty).ToString();
+            s.HtmlFreeLetter = Regex.Replace(s.Letter, @"<.*?>", string.Empty);
             s.HtmlFreeLetter = WebUtility.HtmlDecode(s.HtmlFreeLetter);
 
           }
@@ -203,8 +203,7 @@ namespace MimeTor.PageModels
     {
       // Fraction in 0..1, for example 3 of 12 records gives 0.25; with zero total records this is
       // never reached because the loop body does not run.
-      double dProfilePercent = Convert.ToDouble(_recordsProcessed) / Convert.ToDouble(_TotalRecords);
-      ProgressPercent = dProfilePercent;
+      ProgressPercent = Convert.ToDouble(_recordsProcessed) / Convert.ToDouble(_TotalRecords);
     }
     private async Task InitDbConnection()
     {

@@ -153,9 +153,7 @@ namespace MimeTor.PageModels
                 SearchResultsList = new List<Service>(list);
 
                 // Shows only the first currentPage pages of the full list.
-                list = await Task.FromResult(new ObservableCollection<Service>(SearchResultsList.Take(currentPage * itemsPerPage)));
-
-                SearchResults = list;
+                SearchResults = new ObservableCollection<Service>(SearchResultsList.Take(currentPage * itemsPerPage));
                 CanLoadMore = (currentPage * itemsPerPage) < SearchResultsList.Count;
             }
             catch (Exception e)
@@ -202,7 +200,7 @@ namespace MimeTor.PageModels
                     }
                     else
                     {
-                        SearchCountDisplay = String.Format("loading {0} result{1}...", total, plural); ;
+                        SearchCountDisplay = String.Format("loading {0} result{1}...", total, plural);
                     }
                     // Seeds the visible list with the first page only. LoadMore appends the rest.
                     SearchResults = new ObservableCollection<Service>(SearchResultsList.Take(itemsPerPage).ToList());
@@ -242,8 +240,7 @@ namespace MimeTor.PageModels
 
         private async void OpenService(Object sender)
         {
-			var svc = sender as Service;
-            await _navigationService.NavigateToAsync<ServiceLetterPageModel>(svc);
+            await _navigationService.NavigateToAsync<ServiceLetterPageModel>(sender as Service);
         }
 
         /// <summary>
@@ -255,7 +252,7 @@ namespace MimeTor.PageModels
         {
             var regstr = new[] { @"a-zA-Z", @"0-9", @" ", @",", @".", @":", @";", @"?", @"!", @"&", @"’", @"'", @"""", @"\-", @"—", @"()", @"#", @"/" };
             var clean = @"[^" + string.Join("", regstr) + @"]";
-            return System.Text.RegularExpressions.Regex.Replace(query, clean, string.Empty); ;
+            return System.Text.RegularExpressions.Regex.Replace(query, clean, string.Empty);
         }
     }
 }

@@ -93,12 +93,8 @@ namespace MimeTor.PageModels
         /// </summary>
         public async void LoadPreviousServices(Service service)
         {
-            var serviceResult = service;
-            var prevList = await _churchServiceProvider.GetPreviousServices(service);
-            serviceResult.PreviousServices = prevList;
-
-            var audioList = await _tabernacleAudioService.GetByServiceId(service.ServiceId);
-            serviceResult.AudioFiles = audioList;
+            service.PreviousServices = await _churchServiceProvider.GetPreviousServices(service);
+            service.AudioFiles = await _tabernacleAudioService.GetByServiceId(service.ServiceId);
             ServiceItem = service;
         }
 

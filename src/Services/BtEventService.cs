@@ -14,9 +14,7 @@ namespace MimeTor.Services
         /// </summary>
         public async Task<BtEvent> GetBtEvent(int eventId)
         {
-            var res = await ApiUtil.CallApiGET< BtEvent>(ApiConstants.ApiServerUrl + String.Format(ApiConstants.ApiPrimaryEventUrl, eventId));
-
-            return res;
+            return await ApiUtil.CallApiGET<BtEvent>(ApiConstants.ApiServerUrl + String.Format(ApiConstants.ApiPrimaryEventUrl, eventId));
         }
 
     }

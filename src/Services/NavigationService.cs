@@ -19,7 +19,7 @@ namespace MimeTor.Services
             {
                 // page is a tabbed page
                 if (page is TabbedPage)
-                    Application.Current.MainPage = page as TabbedPage;
+                    Application.Current.MainPage = page;
                 else
                     Application.Current.MainPage = new NavigationPage(page);
             }
@@ -27,7 +27,7 @@ namespace MimeTor.Services
             {
                 // page is a tabbed page
                 if (page is TabbedPage)
-                    Application.Current.MainPage = page as TabbedPage;
+                    Application.Current.MainPage = page;
                 // Navigation Page - so push
                 else if (Application.Current.MainPage is NavigationPage)
                     await (Application.Current.MainPage as NavigationPage).PushAsync(page);

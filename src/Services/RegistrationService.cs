@@ -35,7 +35,6 @@ namespace MimeTor.Services
         public async Task<ObservableCollection<Registration>> GetAllRegistrations(int nameId = 0)
         {
             await _dbConnection;
-            var data = await _db.GetItemsAsync<Registration>();
             // A nameId of zero or less gives an empty list instead of every stored registration.
             if (nameId > 0)
                 return new ObservableCollection<Registration>(await _db.GetItemsAsync<Registration>(x => x.NameId == nameId));
