@@ -35,7 +35,7 @@ namespace MimeTor
                 mediaManager.Stop();
                 /// The audio file may still be in use by another user of the AudioPlayer, because we don't create
                 /// more than one of them. Thus, we seek to the beginning to start the audio over again when it's remounted.
-                mediaManager.SeekTo(new System.TimeSpan(0, 0, 0));
+                mediaManager.SeekTo(System.TimeSpan.Zero);
             }
         }
 

@@ -330,7 +330,7 @@ namespace MimeTor.PageModels
 				if(playlistItem != SelectedPlaylistItem)
 				{
 					player.Stop();
-					player.SeekTo(new TimeSpan(0,0,0));
+					player.SeekTo(TimeSpan.Zero);
 				}
 
 				SelectedPlaylistItem = playlistItem;
@@ -373,7 +373,7 @@ namespace MimeTor.PageModels
 			player.StateChanged -= Player_StateChanged;
 			player.MediaItemFinished -= Player_MediaItemFinished;
 			player.Stop();
-			player.SeekTo(new TimeSpan(0, 0, 0));
+			player.SeekTo(TimeSpan.Zero);
 		}
 	}
 }
